@@ -35,7 +35,7 @@ internal partial class Module1
 			int count = (int)((byte*)sourceLast - (byte*)sourceFirst) >> 4;
 			if (count == 0)
 			{
-				div(target);
+				dgh(target);
 			}
 			else
 			{
@@ -45,7 +45,7 @@ internal partial class Module1
 				// count is copied over the front and the end pointer pulled back.
 				if ((uint)count <= (uint)size)
 				{
-					dja(sourceFirst, sourceLast, first);
+					CopyRegions(sourceFirst, sourceLast, first, default, default, default);
 					*(JF3Region**)(to + 16) = (JF3Region*)((byte*)first + count * 16);
 				}
 				else
@@ -59,8 +59,8 @@ internal partial class Module1
 						// the rest are built past the old end. With size 3, capacity 8 and count
 						// 5, three are copied and two constructed.
 						JF3Region* middle = (JF3Region*)((byte*)sourceFirst + size * 16);
-						dja(sourceFirst, middle, first);
-						*(JF3Region**)(to + 16) = djb(target, middle, sourceLast, *(JF3Region**)(to + 16));
+						CopyRegions(sourceFirst, middle, first, default, default, default);
+						*(JF3Region**)(to + 16) = CopyRegions(middle, sourceLast, *(JF3Region**)(to + 16), default, default, default);
 					}
 					else
 					{
@@ -72,7 +72,7 @@ internal partial class Module1
 						}
 						if (dhk(target, (uint)count))
 						{
-							*(JF3Region**)(to + 16) = djb(target, sourceFirst, sourceLast, *(JF3Region**)(to + 12));
+							*(JF3Region**)(to + 16) = CopyRegions(sourceFirst, sourceLast, *(JF3Region**)(to + 12), default, default, default);
 						}
 					}
 				}
@@ -755,7 +755,7 @@ internal partial class Module1
 			int count = (int)((byte*)sourceLast - (byte*)sourceFirst) / 108;
 			if (count == 0)
 			{
-				dul(target);
+				ClearTagVector(target);
 			}
 			else
 			{

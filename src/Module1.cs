@@ -1056,7 +1056,7 @@ internal partial class Module1
 			nint delta = (nint)_Dest - (nint)_First;
 			do
 			{
-				Module1.dir((JF3Interval*)(delta + (nint)current), current);
+				Module1.CopyInterval((JF3Interval*)(delta + (nint)current), current);
 				current = (JF3Interval*)((byte*)current + 88);
 			}
 			while (current != _Last);
@@ -1077,7 +1077,7 @@ internal partial class Module1
 			do
 			{
 				current = (JF3Interval*)((byte*)current - 88);
-				Module1.dir((JF3Interval*)(delta + (nint)current), current);
+				Module1.CopyInterval((JF3Interval*)(delta + (nint)current), current);
 			}
 			while (current != _First);
 		}

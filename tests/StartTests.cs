@@ -1,0 +1,16 @@
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartTests
+{
+	[Fact]
+	public void MainLoadsTheModuleAndReturnsZero()
+	{
+		Module1.jj = 0;
+		Module1.ju = 0;
+		Assert.Equal(0, Module1.Main(new string[0]));
+		Assert.Equal(1, Module1.jj);
+		Assert.Equal(1, Module1.ju);
+	}
+}
