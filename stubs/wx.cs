@@ -186,6 +186,8 @@ internal struct wxStaticTextBase
 {
 }
 
+// A pointer to its text, which follows a wxStringData header.
+[StructLayout(LayoutKind.Sequential, Size = 4)]
 internal struct wxString
 {
 }
