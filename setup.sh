@@ -17,7 +17,8 @@ fi
 root=$PWD/.mono32
 if [ ! -x "$root/usr/bin/mono-sgen" ]; then
 	rm -rf "$root" && mkdir -p "$root/debs"
-	(cd "$root/debs" && apt-get download mono-runtime-sgen:$arch mono-runtime-common:$arch)
+	(cd "$root/debs" && { apt-get download mono-runtime-sgen:$arch mono-runtime-common:$arch ||
+		{ apt-get update && apt-get download mono-runtime-sgen:$arch mono-runtime-common:$arch; }; })
 	for deb in "$root"/debs/*.deb; do dpkg -x "$deb" "$root"; done
 	sed "s|\$mono_libdir|$root/usr/lib|g" "$root/etc/mono/config" >"$root/config"
 fi
