@@ -64,6 +64,8 @@ public unsafe class ContainerTests
 			Assert.True(*(byte**)(copy + 76) != *(byte**)(source + 164));
 		}
 		Assert.Equal(new[] { 0, 1, 2, 3 }, Native.Ints(dest + 64));
+		Module1.dgj((std.fi*)vector, (JF3Interval*)dest, (JF3Interval*)(dest + 176));
+		Assert.True(*(byte**)(dest + 76) == null && *(byte**)(dest + 164) == null);
 		Module1.dgk((std.fi*)vector);
 		Assert.True(*(byte**)(vector + 12) == null);
 	}

@@ -55,7 +55,8 @@ public unsafe class DeviceTests
 		Assert.False(Module1.OpenTransfer((usb_phx.Transfer*)transfer, Device(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()))));
 		Assert.Equal(2, *(int*)(transfer + 80));
 		Assert.Equal(0, transfer[0]);
-		usb_phx.Device* device = Device(Path.GetTempFileName());
+		string file = Path.GetTempFileName();
+		usb_phx.Device* device = Device(file);
 		Assert.True(Module1.OpenTransfer((usb_phx.Transfer*)transfer, device));
 		Assert.Equal(1, transfer[0]);
 		Assert.Equal(0, *(int*)(transfer + 80));
@@ -73,6 +74,7 @@ public unsafe class DeviceTests
 		Assert.Equal(0, transfer[0]);
 		Module1.CloseTimerDevice((USBTimerDevice*)transfer);
 		Assert.Equal(-1, *(int*)(transfer + 4));
+		File.Delete(file);
 	}
 
 	[Fact]
