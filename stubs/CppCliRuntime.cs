@@ -90,6 +90,9 @@ internal partial class Module1
 
 	internal static unsafe void csu(c.LanguageSupport* support)
 	{
+		// Resets the state, then starts each part that is not started yet, marking its progress:
+		// the default domain (jm), the native start-up (jh), the process (jp) and domain (jc)
+		// exit lists. Last it arms the unload handler.
 		csh();
 		csi();
 		csj();
