@@ -46,7 +46,6 @@ internal struct f
 internal enum __enative_startup_state
 {
 	__uninitialized,
-	__initializing,
 	__initialized
 }
 
@@ -109,8 +108,7 @@ internal partial class Module1
 		jh = c.Progress.State.Started;
 		if (__native_startup_state == __enative_startup_state.__uninitialized)
 		{
-			__native_startup_state = __enative_startup_state.__initializing;
-			// The module has no native initialisers of its own to run here.
+			// The module has no native initialisers of its own to run on the way.
 			__native_startup_state = __enative_startup_state.__initialized;
 			jx = true;
 		}
@@ -189,38 +187,32 @@ internal partial class Module1
 
 	internal static unsafe void _app_exit_callback()
 	{
-		if (__onexitbegin_app_domain != null)
-		{
-			RunExitList(__onexitbegin_app_domain, __onexitend_app_domain);
-			__onexitbegin_app_domain = null;
-			__onexitend_app_domain = null;
-			__exit_list_size_app_domain = 0u;
-		}
+		RunExitList(ref __onexitbegin_app_domain, ref __onexitend_app_domain, ref __exit_list_size_app_domain);
 	}
 
 	internal static unsafe void _exit_callback()
 	{
-		if (kv != null)
-		{
-			RunExitList(kv, kw);
-			kv = null;
-			kw = null;
-			ku = 0u;
-		}
+		RunExitList(ref kv, ref kw, ref ku);
 	}
 
-	private static unsafe void RunExitList(void* encodedBegin, void* encodedEnd)
+	private static unsafe void RunExitList(ref void* encodedBegin, ref void* encodedEnd, ref uint size)
 	{
-		// Runs the entries last first, frees the list and gives up the lock use that its
-		// _initatexit took.
-		void** begin = (void**)_decode_pointer(encodedBegin);
-		for (void** entry = (void**)_decode_pointer(encodedEnd); entry != begin; )
+		// Runs the entries of a list that was set up last first, frees the list and gives up the
+		// lock use that its _initatexit took.
+		if (encodedBegin != null)
 		{
-			entry--;
-			((delegate*<void>)_decode_pointer(*entry))();
+			void** begin = (void**)_decode_pointer(encodedBegin);
+			for (void** entry = (void**)_decode_pointer(encodedEnd); entry != begin; )
+			{
+				entry--;
+				((delegate*<void>)_decode_pointer(*entry))();
+			}
+			Marshal.FreeHGlobal((IntPtr)begin);
+			encodedBegin = null;
+			encodedEnd = null;
+			size = 0u;
+			cty();
 		}
-		Marshal.FreeHGlobal((IntPtr)begin);
-		cty();
 	}
 
 	internal static void _cexit()
