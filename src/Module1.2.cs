@@ -537,6 +537,12 @@ internal partial class Module1
 		*(void**)(fields + 4) = CreateFileA(dvm((std.r*)device), AccessGenericRead, ShareReadWrite, null, OpenExisting, 0u, null);
 		error = GetLastError();
 		*(int*)(fields + 80) = (int)error;
+		if (error != 0u)
+		{
+			// The open flag stays clear, so the write handle is closed here, not by a later close.
+			CloseHandle(*(void**)(fields + 8));
+			*(int*)(fields + 8) = -1;
+		}
 		*fields = (byte)(error == 0u ? 1 : 0);
 		return error == 0u;
 	}
