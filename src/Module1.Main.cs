@@ -5,10 +5,10 @@ internal partial class Module1
 	internal static unsafe int Main(string[] args)
 	{
 		// The module start-up runs before any other code, as the C++/CLI module start did.
-		c.LanguageSupport support;
-		ctb(&support);
-		cta(&support);
-		ctc(&support);
+		CrtImplementationDetails.LanguageSupport support;
+		ConstructLanguageSupport(&support);
+		InitializeLanguageSupport(&support);
+		DestroyLanguageSupport(&support);
 		return WinMain(null, null, (sbyte*)Marshal.StringToHGlobalAnsi(string.Join(" ", args)), 10);
 	}
 

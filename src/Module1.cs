@@ -8,7 +8,7 @@ internal partial class Module1
 	/// still 4294967295 (unset). An unset dllmain reason or a set vcclrit reason returns true.
 	/// </summary>
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static bool csb()
+	internal static bool IsSafeForManagedCode()
 	{
 		int hasDllMainReason;
 		if (Module1.__native_dllmain_reason == 4294967295u)
@@ -56,19 +56,20 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static int csc(void* cookie)
+	internal unsafe static int DoNothing(void* cookie)
 	{
 		GC.KeepAlive(2147483647);
 		return 0;
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static bool csf()
+	internal static bool NeedsInitialization()
 	{
 		int needsInit;
-		// && binds tighter than ||, so this is (csd and not jr) or (cse and not jt and the startup
-		// state is uninitialized).
-		if (Module1.csd() && !Module1.jr || Module1.cse() && !Module1.jt && Module1.__native_startup_state == __enative_startup_state.__uninitialized)
+		// && binds tighter than ||, so this is (HasPerProcess and not
+		// DefaultDomainInitializedPerProcess) or (HasNative and not DefaultDomainInitializedNative
+		// and the startup state is uninitialized).
+		if (Module1.HasPerProcess() && !Module1.DefaultDomainInitializedPerProcess || Module1.HasNative() && !Module1.DefaultDomainInitializedNative && Module1.__native_startup_state == __enative_startup_state.__uninitialized)
 		{
 			needsInit = 1;
 		}
@@ -79,182 +80,184 @@ internal partial class Module1
 		return (byte)needsInit != 0;
 	}
 
-	internal static void csh()
+	internal static void ResetInitialized()
 	{
-		Module1.jj = 0;
+		Module1.Initialized = 0;
 	}
 
-	internal static void csi()
+	internal static void ResetUninitialized()
 	{
-		Module1.iz = 0;
+		Module1.Uninitialized = 0;
 	}
 
-	internal static void csj()
+	internal static void ResetIsDefaultDomain()
 	{
-		Module1.je = false;
+		Module1.IsDefaultDomain = false;
 	}
 
-	internal static void csk()
+	internal static void ResetInitializedDefaultAppDomain()
 	{
-		Module1.jm = c.Progress.State.Pending;
+		Module1.InitializedDefaultAppDomain = CrtImplementationDetails.Progress.State.Pending;
 	}
 
-	internal static void csl()
+	internal static void ResetInitializedNative()
 	{
-		Module1.jh = c.Progress.State.Pending;
+		Module1.InitializedNative = CrtImplementationDetails.Progress.State.Pending;
 	}
 
-	internal static void csm()
+	internal static void ResetInitializedPerProcess()
 	{
-		Module1.jp = c.Progress.State.Pending;
+		Module1.InitializedPerProcess = CrtImplementationDetails.Progress.State.Pending;
 	}
 
-	internal static void csn()
+	internal static void ResetInitializedPerAppDomain()
 	{
-		Module1.jc = c.Progress.State.Pending;
+		Module1.InitializedPerAppDomain = CrtImplementationDetails.Progress.State.Pending;
 	}
 
-	internal unsafe static void csp(c.LanguageSupport* support)
+	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* support)
 	{
-		// Sets the text that ctg reads back if the step below fails.
-		Module1.ctf((f*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		Module1.csg();
+		// Sets the text that GetGcroot reads back if the step below fails.
+		Module1.AssignGcroot((gcroot*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		Module1.InitializeDefaultDomain();
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static void cst(c.LanguageSupport* support)
+	internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* support)
 	{
-		Module1.ctf((f*)support, "The C++ module failed to load during registration for the unload events.\n");
-		Module1.dvi(new System.EventHandler(Module1.csy));
+		Module1.AssignGcroot((gcroot*)support, "The C++ module failed to load during registration for the unload events.\n");
+		Module1.RegisterModuleUninitializer(new System.EventHandler(Module1.DomainUnload));
 	}
 
-	internal static void csv()
+	internal static void UninitializeAppDomain()
 	{
 		Module1._app_exit_callback();
 	}
 
-	internal unsafe static int csw(void* cookie)
+	internal unsafe static int _UninitializeDefaultDomain(void* cookie)
 	{
-		// The exit callbacks run before the flags are cleared. _cexit runs and the startup state
-		// is reset only when jx was set, so a later start sees a clean state.
+		// The exit callbacks run before the flags are cleared. _cexit runs and the startup state is
+		// reset only when DefaultDomainInitializedNativeFromCCTOR was set, so a later start sees a
+		// clean state.
 		Module1._exit_callback();
-		Module1.jr = false;
-		if (Module1.jx)
+		Module1.DefaultDomainInitializedPerProcess = false;
+		if (Module1.DefaultDomainInitializedNativeFromCCTOR)
 		{
 			Module1._cexit();
 			Module1.__native_startup_state = __enative_startup_state.__uninitialized;
-			Module1.jx = false;
+			Module1.DefaultDomainInitializedNativeFromCCTOR = false;
 		}
-		Module1.jt = false;
+		Module1.DefaultDomainInitializedNative = false;
 		return 0;
 	}
 
 	[System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
 	[System.Runtime.ConstrainedExecution.PrePrepareMethod]
-	internal static void csy(object source, System.EventArgs arguments)
+	internal static void DomainUnload(object source, System.EventArgs arguments)
 	{
-		// Interlocked.Exchange on iz lets only the first caller run this block, and only once jj
-		// is nonzero. Any later unload or exit event does nothing.
-		if (Module1.jj != 0 && Interlocked.Exchange(ref Module1.iz, 1) == 0)
+		// Interlocked.Exchange on Uninitialized lets only the first caller run this block, and only
+		// once Initialized is nonzero. Any later unload or exit event does nothing.
+		if (Module1.Initialized != 0 && Interlocked.Exchange(ref Module1.Uninitialized, 1) == 0)
 		{
-			// Whether ju reached zero is captured before the exit callback runs. csx runs only for
-			// the last holder, after the callbacks.
-			bool flag = Interlocked.Decrement(ref Module1.ju) == 0;
+			// Whether DomainCount reached zero is captured before the exit callback runs.
+			// UninitializeDefaultDomain runs only for the last holder, after the callbacks.
+			bool flag = Interlocked.Decrement(ref Module1.DomainCount) == 0;
 			Module1._app_exit_callback();
 			if (flag)
 			{
-				Module1.csx();
+				Module1.UninitializeDefaultDomain();
 			}
 		}
 	}
 
 	[System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static void csz(c.LanguageSupport* support, System.Exception innerException)
+	internal unsafe static void CleanupLanguageSupport(CrtImplementationDetails.LanguageSupport* support, System.Exception innerException)
 	{
 		try
 		{
-			// This is the same decrement as in csy, on the failure path. Any exception thrown
-			// during this cleanup goes to dvh together with the original innerException, so
-			// neither error is lost.
-			bool flag = Interlocked.Decrement(ref Module1.ju) == 0;
-			Module1.csv();
+			// This is the same decrement as in DomainUnload, on the failure path. Any exception
+			// thrown during this cleanup goes to ThrowNestedModuleLoadException together with the
+			// original innerException, so neither error is lost.
+			bool flag = Interlocked.Decrement(ref Module1.DomainCount) == 0;
+			Module1.UninitializeAppDomain();
 			if (flag)
 			{
-				Module1.csx();
+				Module1.UninitializeDefaultDomain();
 			}
 		}
 		catch (System.Exception ex)
 		{
-			Module1.dvh(innerException, ex);
+			Module1.ThrowNestedModuleLoadException(innerException, ex);
 		}
 		catch
 		{
-			Module1.dvh(innerException, null);
+			Module1.ThrowNestedModuleLoadException(innerException, null);
 		}
 	}
 
 	[System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static void cta(c.LanguageSupport* support)
+	internal unsafe static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* support)
 	{
 		bool flag = false;
 		System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			// This message is stored before csu runs, so a failure inside csu is reported by dvf
-			// with text read back through ctg.
-			Module1.ctf((f*)support, "The C++ module failed to load.\n");
+			// This message is stored before InitializeModuleParts runs, so a failure inside
+			// InitializeModuleParts is reported by ThrowModuleLoadException with text read back
+			// through GetGcroot.
+			Module1.AssignGcroot((gcroot*)support, "The C++ module failed to load.\n");
 			System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
 			}
 			finally
 			{
-				// The increment sits in the finally of an empty try so it cannot be cut off
-				// between the increment and setting flag. csz then decrements ju only if this
-				// increment really happened.
-				Interlocked.Increment(ref Module1.ju);
+				// The increment sits in the finally of an empty try so it cannot be cut off between
+				// the increment and setting flag. CleanupLanguageSupport then decrements
+				// DomainCount only if this increment really happened.
+				Interlocked.Increment(ref Module1.DomainCount);
 				flag = true;
 			}
-			Module1.csu(support);
+			Module1.InitializeModuleParts(support);
 		}
 		catch (System.Exception ex)
 		{
 			if (flag)
 			{
-				Module1.csz(support, ex);
+				Module1.CleanupLanguageSupport(support, ex);
 			}
-			Module1.dvf(Module1.ctg((f*)support), ex);
+			Module1.ThrowModuleLoadException(Module1.GetGcroot((gcroot*)support), ex);
 		}
 		catch
 		{
 			if (flag)
 			{
-				Module1.csz(support, null);
+				Module1.CleanupLanguageSupport(support, null);
 			}
-			Module1.dvf(Module1.ctg((f*)support), (System.Exception)null);
+			Module1.ThrowModuleLoadException(Module1.GetGcroot((gcroot*)support), (System.Exception)null);
 		}
 	}
 
-	internal unsafe static c.LanguageSupport* ctb(c.LanguageSupport* support)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* support)
 	{
-		Module1.ctd((f*)support);
+		Module1.ConstructGcroot((gcroot*)support);
 		return support;
 	}
 
-	internal unsafe static void ctc(c.LanguageSupport* support)
+	internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* support)
 	{
-		Module1.cte((f*)support);
+		Module1.DestroyGcroot((gcroot*)support);
 	}
 
 	/// <summary>
-	/// The first 4 bytes of f hold a GCHandle value. ctd allocates the handle with an empty target,
-	/// ctf points it at a message string, ctg reads the string back, and cte frees it and zeroes
-	/// the field.
+	/// The first 4 bytes of gcroot hold a GCHandle value. ConstructGcroot allocates the handle with
+	/// an empty target, AssignGcroot points it at a message string, GetGcroot reads the string
+	/// back, and DestroyGcroot frees it and zeroes the field.
 	/// </summary>
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static f* ctd(f* self)
+	internal unsafe static gcroot* ConstructGcroot(gcroot* self)
 	{
 		IntPtr value = (IntPtr)System.Runtime.InteropServices.GCHandle.Alloc(null);
 		*(int*)self = (int)((void*)value);
@@ -262,7 +265,7 @@ internal partial class Module1
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static void cte(f* self)
+	internal unsafe static void DestroyGcroot(gcroot* self)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)self);
 		System.Runtime.InteropServices.GCHandle gchandle = (System.Runtime.InteropServices.GCHandle)intPtr;
@@ -271,7 +274,7 @@ internal partial class Module1
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static f* ctf(f* self, string message)
+	internal unsafe static gcroot* AssignGcroot(gcroot* self, string message)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)self);
 		System.Runtime.InteropServices.GCHandle gchandle = (System.Runtime.InteropServices.GCHandle)intPtr;
@@ -279,26 +282,26 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static string ctg(f* self)
+	internal unsafe static string GetGcroot(gcroot* self)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)self);
 		System.Runtime.InteropServices.GCHandle gchandle = (System.Runtime.InteropServices.GCHandle)intPtr;
 		return (string)gchandle.Target;
 	}
 
-	internal unsafe static sbyte* ctl(std.logic_error* self)
+	internal unsafe static sbyte* LogicErrorWhat(std.logic_error* self)
 	{
 		// The message string of logic_error sits 12 bytes into the object.
 		return Module1.dvm((std.r*)((byte*)self + 12));
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static System.ValueType ctp()
+	internal unsafe static System.ValueType GetLockHandle()
 	{
-		// Returns null when no lock handle was ever stored in kx.
-		if (Module1.kx != null)
+		// Returns null when no lock handle was ever stored in LockHandle.
+		if (Module1.LockHandle != null)
 		{
-			IntPtr value = new IntPtr(Module1.kx);
+			IntPtr value = new IntPtr(Module1.LockHandle);
 			return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(value);
 		}
 		return null;
@@ -306,10 +309,10 @@ internal partial class Module1
 
 	[System.Diagnostics.DebuggerStepThrough]
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static bool ctt()
+	internal static bool HasLock()
 	{
 		int hasLock;
-		if (Module1.ctr() == null)
+		if (Module1.GetLockObject() == null)
 		{
 			hasLock = 0;
 		}
@@ -321,30 +324,31 @@ internal partial class Module1
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static void ctu()
+	internal unsafe static void AddLockUser()
 	{
-		// The lock object is created only on first use. ky counts nested users, so after the first
-		// call ky is 1. Each cty call takes one off, and cts runs when the count reaches 0.
-		if (!Module1.ctt())
+		// The lock object is created only on first use. LockUserCount counts nested users, so after
+		// the first call LockUserCount is 1. Each __dealloc_global_lock call takes one off, and
+		// FreeLockHandle runs when the count reaches 0.
+		if (!Module1.HasLock())
 		{
 			object obj = new object();
-			Module1.kx = null;
-			Module1.ctq(obj);
-			Module1.ky = 0;
+			Module1.LockHandle = null;
+			Module1.SetLockObject(obj);
+			Module1.LockUserCount = 0;
 		}
-		Module1.ky = Module1.ky + 1;
+		Module1.LockUserCount = Module1.LockUserCount + 1;
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static bool ctv()
+	internal static bool EnterLock()
 	{
 		// The monitor is entered only if the lock exists. The return value tells the caller
-		// whether it must call ctw to exit it.
+		// whether it must call ExitLock to exit it.
 		bool result = false;
-		if (Module1.ctt())
+		if (Module1.HasLock())
 		{
-			Monitor.Enter(Module1.ctr());
+			Monitor.Enter(Module1.GetLockObject());
 			result = true;
 		}
 		return result;
@@ -352,12 +356,12 @@ internal partial class Module1
 
 	[System.Diagnostics.DebuggerStepThrough]
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static bool ctw()
+	internal static bool ExitLock()
 	{
 		bool result = false;
-		if (Module1.ctt())
+		if (Module1.HasLock())
 		{
-			Monitor.Exit(Module1.ctr());
+			Monitor.Exit(Module1.GetLockObject());
 			result = true;
 		}
 		return result;
@@ -365,19 +369,19 @@ internal partial class Module1
 
 	[System.Diagnostics.DebuggerStepThrough]
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal static bool ctx()
+	internal static bool __alloc_global_lock()
 	{
-		Module1.ctu();
-		return Module1.ctt();
+		Module1.AddLockUser();
+		return Module1.HasLock();
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal static void cty()
+	internal static void __dealloc_global_lock()
 	{
-		Module1.ky = Module1.ky - 1;
-		if (Module1.ky == 0)
+		Module1.LockUserCount = Module1.LockUserCount - 1;
+		if (Module1.LockUserCount == 0)
 		{
-			Module1.cts();
+			Module1.FreeLockHandle();
 		}
 	}
 
@@ -388,15 +392,15 @@ internal partial class Module1
 		int result = 0;
 		// Returns 1 only when the lock could be set up. The app-domain version below always
 		// returns 1.
-		if (Module1.ctx() == flag)
+		if (Module1.__alloc_global_lock() == flag)
 		{
 			// 128 bytes hold 32 four-byte entries, which is why the size is 32. Begin and end
 			// start equal, so the exit list starts empty. The stored pointers are encoded and must
 			// be decoded before use.
 			IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
-			Module1.kv = (delegate*<void>*)Module1._encode_pointer(intPtr.ToPointer());
-			Module1.kw = Module1.kv;
-			Module1.ku = 32u;
+			Module1.__onexitbegin_m = (delegate*<void>*)Module1._encode_pointer(intPtr.ToPointer());
+			Module1.__onexitend_m = Module1.__onexitbegin_m;
+			Module1.__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;
@@ -406,7 +410,7 @@ internal partial class Module1
 	internal unsafe static int _initatexit_app_domain()
 	{
 		bool flag = true;
-		if (Module1.ctx() == flag)
+		if (Module1.__alloc_global_lock() == flag)
 		{
 			IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
 			Module1.__onexitbegin_app_domain = (delegate*<void>*)Module1._encode_pointer(intPtr.ToPointer());
@@ -417,17 +421,17 @@ internal partial class Module1
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal static System.ModuleHandle ctz()
+	internal static System.ModuleHandle ThisModuleHandle()
 	{
-		return typeof(c.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	[System.Diagnostics.DebuggerStepThrough]
-	internal unsafe static delegate*<void*> cua(delegate*<void*> methodToken)
+	internal unsafe static delegate*<void*> ResolveMethod(delegate*<void*> methodToken)
 	{
 		// methodToken carries a metadata token rather than a real address. It is resolved through
 		// this module's handle to get the callable function pointer.
-		IntPtr functionPointer = Module1.ctz().ResolveMethodHandle((int)methodToken).GetFunctionPointer();
+		IntPtr functionPointer = Module1.ThisModuleHandle().ResolveMethodHandle((int)methodToken).GetFunctionPointer();
 		return (delegate*<void*>)functionPointer.ToPointer();
 	}
 

@@ -4,9 +4,9 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace c
+namespace CrtImplementationDetails
 {
-	// Holds the handle of the message that a failed load reports, an f, at offset 0.
+	// Holds the handle of the message that a failed load reports, a gcroot, at offset 0.
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	internal struct LanguageSupport
 	{
@@ -39,7 +39,7 @@ namespace c
 
 // A GCHandle value.
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct f
+internal struct gcroot
 {
 }
 
@@ -54,124 +54,124 @@ internal partial class Module1
 	internal static uint __native_dllmain_reason = 4294967295u;
 	internal static uint __native_vcclrit_reason = 4294967295u;
 	internal static __enative_startup_state __native_startup_state;
-	internal static bool jr;
-	internal static bool jt;
-	internal static bool jx;
-	internal static bool je;
-	internal static int jj;
-	internal static int iz;
-	internal static int ju;
-	internal static c.Progress.State jm;
-	internal static c.Progress.State jh;
-	internal static c.Progress.State jp;
-	internal static c.Progress.State jc;
-	internal static unsafe void* kx;
-	internal static int ky;
+	internal static bool DefaultDomainInitializedPerProcess;
+	internal static bool DefaultDomainInitializedNative;
+	internal static bool DefaultDomainInitializedNativeFromCCTOR;
+	internal static bool IsDefaultDomain;
+	internal static int Initialized;
+	internal static int Uninitialized;
+	internal static int DomainCount;
+	internal static CrtImplementationDetails.Progress.State InitializedDefaultAppDomain;
+	internal static CrtImplementationDetails.Progress.State InitializedNative;
+	internal static CrtImplementationDetails.Progress.State InitializedPerProcess;
+	internal static CrtImplementationDetails.Progress.State InitializedPerAppDomain;
+	internal static unsafe void* LockHandle;
+	internal static int LockUserCount;
 	// The exit lists hold encoded function pointers. Their fields and locals are void*, because
 	// Mono cannot compile a method whose signature points at a function pointer type.
-	internal static unsafe void* kv;
-	internal static unsafe void* kw;
-	internal static uint ku;
+	internal static unsafe void* __onexitbegin_m;
+	internal static unsafe void* __onexitend_m;
+	internal static uint __exit_list_size;
 	internal static unsafe void* __onexitbegin_app_domain;
 	internal static unsafe void* __onexitend_app_domain;
 	internal static uint __exit_list_size_app_domain;
 
 	// This module has a per-process part and a native part.
-	internal static bool csd()
+	internal static bool HasPerProcess()
 	{
 		return true;
 	}
 
-	internal static bool cse()
+	internal static bool HasNative()
 	{
 		return true;
 	}
 
-	internal static unsafe void csu(c.LanguageSupport* support)
+	internal static unsafe void InitializeModuleParts(CrtImplementationDetails.LanguageSupport* support)
 	{
 		// Resets the state, then starts each part that is not started yet, marking its progress:
-		// the default domain (jm), the native start-up (jh), the process (jp) and domain (jc)
-		// exit lists. Last it arms the unload handler.
-		csh();
-		csi();
-		csj();
-		csk();
-		csl();
-		csm();
-		csn();
-		jm = c.Progress.State.Started;
-		if (csf())
+		// the default domain, the native start-up, and the process and domain exit lists. Last it
+		// arms the unload handler.
+		ResetInitialized();
+		ResetUninitialized();
+		ResetIsDefaultDomain();
+		ResetInitializedDefaultAppDomain();
+		ResetInitializedNative();
+		ResetInitializedPerProcess();
+		ResetInitializedPerAppDomain();
+		InitializedDefaultAppDomain = CrtImplementationDetails.Progress.State.Started;
+		if (NeedsInitialization())
 		{
-			csp(support);
+			InitializeDefaultAppDomain(support);
 		}
-		jm = c.Progress.State.Finished;
-		jh = c.Progress.State.Started;
+		InitializedDefaultAppDomain = CrtImplementationDetails.Progress.State.Finished;
+		InitializedNative = CrtImplementationDetails.Progress.State.Started;
 		if (__native_startup_state == __enative_startup_state.__uninitialized)
 		{
 			// The module has no native initialisers of its own to run on the way.
 			__native_startup_state = __enative_startup_state.__initialized;
-			jx = true;
+			DefaultDomainInitializedNativeFromCCTOR = true;
 		}
-		jh = c.Progress.State.Finished;
-		jp = c.Progress.State.Started;
-		if (!jr)
+		DefaultDomainInitializedNative = true;
+		InitializedNative = CrtImplementationDetails.Progress.State.Finished;
+		InitializedPerProcess = CrtImplementationDetails.Progress.State.Started;
+		if (!DefaultDomainInitializedPerProcess)
 		{
 			_initatexit_m();
-			jr = true;
+			DefaultDomainInitializedPerProcess = true;
 		}
-		jp = c.Progress.State.Finished;
-		jc = c.Progress.State.Started;
-		if (!jt)
+		InitializedPerProcess = CrtImplementationDetails.Progress.State.Finished;
+		InitializedPerAppDomain = CrtImplementationDetails.Progress.State.Started;
+		if (__onexitbegin_app_domain == null)
 		{
 			_initatexit_app_domain();
-			jt = true;
 		}
-		jc = c.Progress.State.Finished;
-		cst(support);
-		jj = 1;
+		InitializedPerAppDomain = CrtImplementationDetails.Progress.State.Finished;
+		InitializeUninitializer(support);
+		Initialized = 1;
 	}
 
-	internal static unsafe void csg()
+	internal static unsafe void InitializeDefaultDomain()
 	{
-		csc(null);
+		DoNothing(null);
 	}
 
-	internal static unsafe void csx()
+	internal static unsafe void UninitializeDefaultDomain()
 	{
-		csw(null);
+		_UninitializeDefaultDomain(null);
 	}
 
-	internal static void dvi(EventHandler handler)
+	internal static void RegisterModuleUninitializer(EventHandler handler)
 	{
 		AppDomain.CurrentDomain.DomainUnload += handler;
 		AppDomain.CurrentDomain.ProcessExit += handler;
 	}
 
-	internal static void dvf(string message, Exception innerException)
+	internal static void ThrowModuleLoadException(string message, Exception innerException)
 	{
-		throw new c.ModuleLoadException(message, innerException);
+		throw new CrtImplementationDetails.ModuleLoadException(message, innerException);
 	}
 
-	internal static void dvh(Exception innerException, Exception nestedException)
+	internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
 	{
-		throw new c.ModuleLoadException("The C++ module failed to clean up after a failed load.\n", innerException, nestedException);
+		throw new CrtImplementationDetails.ModuleLoadException("The C++ module failed to clean up after a failed load.\n", innerException, nestedException);
 	}
 
-	internal static unsafe void ctq(object value)
+	internal static unsafe void SetLockObject(object value)
 	{
-		kx = (void*)GCHandle.ToIntPtr(GCHandle.Alloc(value));
+		LockHandle = (void*)GCHandle.ToIntPtr(GCHandle.Alloc(value));
 	}
 
-	internal static object ctr()
+	internal static object GetLockObject()
 	{
-		ValueType handle = ctp();
+		ValueType handle = GetLockHandle();
 		return handle == null ? null : ((GCHandle)handle).Target;
 	}
 
-	internal static unsafe void cts()
+	internal static unsafe void FreeLockHandle()
 	{
-		((GCHandle)ctp()).Free();
-		kx = null;
+		((GCHandle)GetLockHandle()).Free();
+		LockHandle = null;
 	}
 
 	// The exit lists keep their pointers encoded: XOR with a cookie, which is its own inverse.
@@ -192,7 +192,7 @@ internal partial class Module1
 
 	internal static unsafe void _exit_callback()
 	{
-		RunExitList(ref kv, ref kw, ref ku);
+		RunExitList(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size);
 	}
 
 	private static unsafe void RunExitList(ref void* encodedBegin, ref void* encodedEnd, ref uint size)
@@ -211,7 +211,7 @@ internal partial class Module1
 			encodedBegin = null;
 			encodedEnd = null;
 			size = 0u;
-			cty();
+			__dealloc_global_lock();
 		}
 	}
 

@@ -7,10 +7,10 @@ public class StartTests
 	[Fact]
 	public void MainLoadsTheModuleAndReturnsZero()
 	{
-		Module1.jj = 0;
-		Module1.ju = 0;
+		Module1.Initialized = 0;
+		Module1.DomainCount = 0;
 		Assert.Equal(0, Module1.Main(new string[0]));
-		Assert.Equal(1, Module1.jj);
-		Assert.Equal(1, Module1.ju);
+		Assert.Equal(1, Module1.Initialized);
+		Assert.Equal(1, Module1.DomainCount);
 	}
 }

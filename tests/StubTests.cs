@@ -53,6 +53,6 @@ public unsafe class StubTests
 	{
 		byte* error = Native.Zeroed(40);
 		Native.SetText(error + 12, "vector too long");
-		Assert.Equal("vector too long", new string(Module1.ctl((std.logic_error*)error)));
+		Assert.Equal("vector too long", new string(Module1.LogicErrorWhat((std.logic_error*)error)));
 	}
 }
