@@ -25,7 +25,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void dhc(JF3Interval* place, JF3Interval* value)
+	internal static unsafe void CopyConstructInterval(JF3Interval* place, JF3Interval* value)
 	{
 		// 88 zero bytes hold an empty region vector at 64, so copy-constructing is assigning to
 		// them.
@@ -33,50 +33,50 @@ internal partial class Module1
 		CopyInterval(place, value);
 	}
 
-	internal static unsafe void dio(JF3Interval* first, JF3Interval* last, std.ft* allocator, std._Nonscalar_ptr_iterator_tag iteratorCategory)
+	internal static unsafe void DestroyIntervalRange(JF3Interval* first, JF3Interval* last, std.ft* allocator, std._Nonscalar_ptr_iterator_tag iteratorCategory)
 	{
 		for (byte* interval = (byte*)first; interval != (byte*)last; interval += 88)
 		{
-			dgh((std.fl*)(interval + 64));
+			ClearRegionVector((std.fl*)(interval + 64));
 		}
 	}
 
-	internal static unsafe JF3Region* dhp(std.gb* allocator, uint count)
+	internal static unsafe JF3Region* AllocateRegions(std.gb* allocator, uint count)
 	{
 		return (JF3Region*)@new(count * 16u);
 	}
 
-	internal static void dho()
+	internal static void ThrowRegionVectorTooLong()
 	{
 		throw new System.InvalidOperationException("vector<JF3Region> too long");
 	}
 
-	internal static unsafe XML_Tag* dnn(std.fv* allocator, uint count)
+	internal static unsafe XML_Tag* AllocateTags(std.fv* allocator, uint count)
 	{
 		return (XML_Tag*)@new(count * 108u);
 	}
 
-	internal static void dnl()
+	internal static void ThrowTagVectorTooLong()
 	{
 		throw new System.InvalidOperationException("vector<XML_Tag> too long");
 	}
 
-	internal static unsafe XML_Attrib* dha(std.fx* allocator, uint count)
+	internal static unsafe XML_Attrib* AllocateAttribs(std.fx* allocator, uint count)
 	{
 		return (XML_Attrib*)@new(count * 56u);
 	}
 
-	internal static void dgy()
+	internal static void ThrowAttribVectorTooLong()
 	{
 		throw new System.InvalidOperationException("vector<XML_Attrib> too long");
 	}
 
-	internal static unsafe byte* dhh(std.gc* allocator, uint count)
+	internal static unsafe byte* AllocateBytes(std.gc* allocator, uint count)
 	{
 		return (byte*)@new(count);
 	}
 
-	internal static unsafe void dmw(XML_Tag* tag)
+	internal static unsafe void DestroyTag(XML_Tag* tag)
 	{
 		byte* fields = (byte*)tag;
 		dvl((std.r*)fields);
@@ -95,7 +95,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe XML_Tag* dus(XML_Tag* first, XML_Tag* last, XML_Tag* dest)
+	internal static unsafe XML_Tag* CopyTags(XML_Tag* first, XML_Tag* last, XML_Tag* dest)
 	{
 		byte* target = (byte*)dest;
 		for (byte* source = (byte*)first; source != (byte*)last; source += 108)
@@ -106,14 +106,14 @@ internal partial class Module1
 		return (XML_Tag*)target;
 	}
 
-	internal static unsafe XML_Tag* dut(std.fo* vector, XML_Tag* first, XML_Tag* last, XML_Tag* dest)
+	internal static unsafe XML_Tag* CopyTagRange(std.fo* vector, XML_Tag* first, XML_Tag* last, XML_Tag* dest)
 	{
 		// Zero bytes are empty tags, so constructing copies is assigning to zeroed storage.
 		ZeroBytes(dest, (int)((byte*)last - (byte*)first));
-		return dus(first, last, dest);
+		return CopyTags(first, last, dest);
 	}
 
-	internal static unsafe std.fq* duj(std.fq* target, std.fq* source)
+	internal static unsafe std.fq* AssignAttribVector(std.fq* target, std.fq* source)
 	{
 		if (target != source)
 		{
@@ -157,20 +157,20 @@ internal partial class Module1
 		return target;
 	}
 
-	internal static unsafe void dqi(std.fj* vector)
+	internal static unsafe void ClearByteVector(std.fj* vector)
 	{
 		// A byte vector has the region vector's layout, and bytes need no cleanup.
-		dgh((std.fl*)vector);
+		ClearRegionVector((std.fl*)vector);
 	}
 
-	internal static unsafe void doi(DratavioDevices.Device* place, DratavioDevices.Device* value)
+	internal static unsafe void CopyConstructDevice(DratavioDevices.Device* place, DratavioDevices.Device* value)
 	{
 		// 100 zero bytes are a device with three empty strings.
 		ZeroBytes(place, 100);
 		FillDevices(place, (DratavioDevices.Device*)((byte*)place + 100), value);
 	}
 
-	internal static unsafe void diz(DratavioDevices.Device* first, DratavioDevices.Device* last, std.gh* allocator, std._Nonscalar_ptr_iterator_tag iteratorCategory)
+	internal static unsafe void DestroyDeviceRange(DratavioDevices.Device* first, DratavioDevices.Device* last, std.gh* allocator, std._Nonscalar_ptr_iterator_tag iteratorCategory)
 	{
 		for (byte* device = (byte*)first; device != (byte*)last; device += 100)
 		{
@@ -180,14 +180,14 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void dnr(DratavioDevices* devices)
+	internal static unsafe void ClearDeviceEvents(DratavioDevices* devices)
 	{
 		// The events belong to the selected device, so a new selection empties the event vector
 		// that follows the device vector at 28.
-		dij((std.ge*)((byte*)devices + 28));
+		ClearEventVector((std.ge*)((byte*)devices + 28));
 	}
 
-	internal static unsafe void dtd(USBProgrammerDialog* dialog)
+	internal static unsafe void TryOpenTransfer(USBProgrammerDialog* dialog)
 	{
 		// While a device is held and its transfer is not open, each tick tries to open it.
 		if (dialog->device.device != null && *(byte*)&dialog->transfer == 0)
@@ -197,7 +197,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool dlh(void* panel, std.r* errorString)
+	internal static unsafe bool ValidateJet3Settings(void* panel, std.r* errorString)
 	{
 		// No rule for the JET3 settings is in this code, so they are accepted.
 		return true;

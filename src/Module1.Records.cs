@@ -35,7 +35,7 @@ internal partial class Module1
 			int count = (int)((byte*)sourceLast - (byte*)sourceFirst) >> 4;
 			if (count == 0)
 			{
-				dgh(target);
+				ClearRegionVector(target);
 			}
 			else
 			{
@@ -70,7 +70,7 @@ internal partial class Module1
 							// elements.
 							delete(first);
 						}
-						if (dhk(target, (uint)count))
+						if (AllocateRegionVector(target, (uint)count))
 						{
 							*(JF3Region**)(to + 16) = CopyRegions(sourceFirst, sourceLast, *(JF3Region**)(to + 12), default, default, default);
 						}
@@ -85,7 +85,7 @@ internal partial class Module1
 	{
 		if (place != null)
 		{
-			dhc(place, value);
+			CopyConstructInterval(place, value);
 		}
 	}
 
@@ -232,9 +232,9 @@ internal partial class Module1
 		// 4294967220, while one more tag would pass 4294967295.
 		if (39768215u < capacity)
 		{
-			dnl();
+			ThrowTagVectorTooLong();
 		}
-		XML_Tag* storage = dnn((std.fv*)(fields + 8), capacity);
+		XML_Tag* storage = AllocateTags((std.fv*)(fields + 8), capacity);
 		*(XML_Tag**)(fields + 12) = storage;
 		*(XML_Tag**)(fields + 16) = storage;
 		*(XML_Tag**)(fields + 20) = (XML_Tag*)((byte*)storage + (int)capacity * 108);
@@ -272,9 +272,9 @@ internal partial class Module1
 		// 76695844 * 56 = 4294967264.
 		if (76695844u < capacity)
 		{
-			dgy();
+			ThrowAttribVectorTooLong();
 		}
-		XML_Attrib* storage = dha((std.fx*)(fields + 8), capacity);
+		XML_Attrib* storage = AllocateAttribs((std.fx*)(fields + 8), capacity);
 		*(XML_Attrib**)(fields + 12) = storage;
 		*(XML_Attrib**)(fields + 16) = storage;
 		*(XML_Attrib**)(fields + 20) = (XML_Attrib*)((byte*)storage + (int)capacity * 56);
@@ -285,7 +285,7 @@ internal partial class Module1
 	{
 		for (XML_Tag* tag = first; tag != last; tag = (XML_Tag*)((byte*)tag + 108))
 		{
-			dmw(tag);
+			DestroyTag(tag);
 		}
 	}
 
@@ -306,11 +306,11 @@ internal partial class Module1
 		{
 			std.r* name = (std.r*)(*(byte**)(list + 12) + index * 100);
 			// The first matching name wins, so with duplicate names the lowest index is selected,
-			// and dnr runs only on a match.
+			// and ClearDeviceEvents runs only on a match.
 			if (exr(name, deviceName) == 0)
 			{
 				*(int*)fields = (int)index;
-				dnr(devices);
+				ClearDeviceEvents(devices);
 				return true;
 			}
 		}
@@ -366,7 +366,7 @@ internal partial class Module1
 	{
 		if (place != null)
 		{
-			doi(place, value);
+			CopyConstructDevice(place, value);
 		}
 	}
 
@@ -451,7 +451,7 @@ internal partial class Module1
 		{
 			return false;
 		}
-		byte* storage = dhh((std.gc*)(fields + 8), capacity);
+		byte* storage = AllocateBytes((std.gc*)(fields + 8), capacity);
 		*(byte**)(fields + 12) = storage;
 		*(byte**)(fields + 16) = storage;
 		*(byte**)(fields + 20) = storage + capacity;
@@ -471,7 +471,7 @@ internal partial class Module1
 	{
 		// Validation is delegated to the object whose pointer is stored at offset 364 of the
 		// panel.
-		return dlh(*(void**)((byte*)panel + 364), errorString);
+		return ValidateJet3Settings(*(void**)((byte*)panel + 364), errorString);
 	}
 
 	internal static unsafe byte* CopyBytes(byte* first, byte* last, byte* dest)
@@ -608,7 +608,7 @@ internal partial class Module1
 			uint count = (uint)(sourceLast - sourceFirst);
 			if (count == 0u)
 			{
-				dqi(target);
+				ClearByteVector(target);
 			}
 			else
 			{
@@ -687,7 +687,7 @@ internal partial class Module1
 
 	internal static unsafe void OnProgrammerTimer(USBProgrammerDialog* dialog, wxTimerEvent* timerEvent)
 	{
-		dtd(dialog);
+		TryOpenTransfer(dialog);
 	}
 
 	internal static unsafe void ReleaseContainerProxy(std.iu* container)
@@ -741,7 +741,7 @@ internal partial class Module1
 		exq((std.r*)to, (std.r*)from);
 		// This byte is set to 1 whatever the source holds; it is not copied.
 		to[56] = 1;
-		duj((std.fq*)(to + 60), (std.fq*)(from + 60));
+		AssignAttribVector((std.fq*)(to + 60), (std.fq*)(from + 60));
 		// Child tags at offset 84 are copied through the same vector assignment used for this
 		// tag's parent list.
 		AssignTagVector((std.fo*)(to + 84), (std.fo*)(from + 84));
@@ -772,7 +772,7 @@ internal partial class Module1
 				{
 					// Unlike regions, tags own strings and child vectors, so the tail beyond the
 					// new count is destroyed before the end pointer moves.
-					XML_Tag* newLast = dus(sourceFirst, sourceLast, first);
+					XML_Tag* newLast = CopyTags(sourceFirst, sourceLast, first);
 					DestroyTags(target, newLast, *(XML_Tag**)(to + 16));
 					*(XML_Tag**)(to + 16) = (XML_Tag*)((byte*)first + count * 108);
 				}
@@ -782,8 +782,8 @@ internal partial class Module1
 					if ((uint)count <= (uint)capacity)
 					{
 						XML_Tag* middle = (XML_Tag*)((byte*)sourceFirst + size * 108);
-						dus(sourceFirst, middle, first);
-						*(XML_Tag**)(to + 16) = dut(target, middle, sourceLast, *(XML_Tag**)(to + 16));
+						CopyTags(sourceFirst, middle, first);
+						*(XML_Tag**)(to + 16) = CopyTagRange(target, middle, sourceLast, *(XML_Tag**)(to + 16));
 					}
 					else
 					{
@@ -796,7 +796,7 @@ internal partial class Module1
 						}
 						if (AllocateTagVector(target, (uint)count))
 						{
-							*(XML_Tag**)(to + 16) = dut(target, sourceFirst, sourceLast, *(XML_Tag**)(to + 12));
+							*(XML_Tag**)(to + 16) = CopyTagRange(target, sourceFirst, sourceLast, *(XML_Tag**)(to + 12));
 						}
 					}
 				}

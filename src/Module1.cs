@@ -866,7 +866,7 @@ internal partial class Module1
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal unsafe static bool dfi(XML_Tag* tag, std.r* name, std.r* data)
+	internal unsafe static bool GetAttrib(XML_Tag* tag, std.r* name, std.r* data)
 	{
 		uint index = 0u;
 		// The attribute vector lives at tag+60, with begin at +12 and end at +16. Each XML_Attrib
@@ -905,23 +905,23 @@ internal partial class Module1
 		return false;
 	}
 
-	internal unsafe static std.fi* dfl(JetFeeder3APanel* panel)
+	internal unsafe static std.fi* GetIntervalVector(JetFeeder3APanel* panel)
 	{
 		// The interval vector is embedded in the panel at offset 364 and is not a copy.
 		return (std.fi*)((byte*)panel + 364);
 	}
 
-	internal unsafe static void dgf(std.fs* self)
+	internal unsafe static void ReleaseContainerProxy(std.fs* self)
 	{
 		Module1.delete((void*)(*(int*)self));
 	}
 
-	internal unsafe static void dgg(std.fu* self)
+	internal unsafe static void ReleaseContainerProxy(std.fu* self)
 	{
 		Module1.delete((void*)(*(int*)self));
 	}
 
-	internal unsafe static void dgh(std.fl* self)
+	internal unsafe static void ClearRegionVector(std.fl* self)
 	{
 		uint first = (uint)(*(int*)((byte*)self + 12));
 		if (first != 0u)
@@ -933,13 +933,13 @@ internal partial class Module1
 		*(int*)((byte*)self + 20) = 0;
 	}
 
-	internal unsafe static void dgj(std.fi* self, JF3Interval* _First, JF3Interval* _Last)
+	internal unsafe static void DestroyIntervals(std.fi* self, JF3Interval* _First, JF3Interval* _Last)
 	{
 		std._Nonscalar_ptr_iterator_tag itag = default(std._Nonscalar_ptr_iterator_tag);
-		Module1.dio(_First, _Last, (std.ft*)((byte*)self + 8), itag);
+		Module1.DestroyIntervalRange(_First, _Last, (std.ft*)((byte*)self + 8), itag);
 	}
 
-	internal unsafe static void dgk(std.fi* self)
+	internal unsafe static void ClearIntervalVector(std.fi* self)
 	{
 		// Vector layout: allocator at +8, first at +12, last at +16, end of storage at +20.
 		// Elements are destroyed before the block is freed. The fields are zeroed afterwards, so a
@@ -948,7 +948,7 @@ internal partial class Module1
 		if (first != 0u)
 		{
 			std._Nonscalar_ptr_iterator_tag itag = default(std._Nonscalar_ptr_iterator_tag);
-			Module1.dio((JF3Interval*)first, (JF3Interval*)(*(int*)((byte*)self + 16)), (std.ft*)((byte*)self + 8), itag);
+			Module1.DestroyIntervalRange((JF3Interval*)first, (JF3Interval*)(*(int*)((byte*)self + 16)), (std.ft*)((byte*)self + 8), itag);
 			Module1.delete((void*)(*(int*)((byte*)self + 12)));
 		}
 		*(int*)((byte*)self + 12) = 0;
@@ -956,7 +956,7 @@ internal partial class Module1
 		*(int*)((byte*)self + 20) = 0;
 	}
 
-	internal unsafe static byte* dgp(std.fj* self, byte* _Ptr, uint _Count, byte* _Val)
+	internal unsafe static byte* FillBytes(std.fj* self, byte* _Ptr, uint _Count, byte* _Val)
 	{
 		// Writes *_Val into _Count bytes and returns the position just past them. A zero count
 		// writes nothing.
@@ -975,27 +975,27 @@ internal partial class Module1
 		return _Ptr + _Count;
 	}
 
-	internal unsafe static void dgr(std.gb* self, JF3Region* _Ptr, uint count)
+	internal unsafe static void DeallocateRegions(std.gb* self, JF3Region* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal unsafe static void dgu(std.ft* self, JF3Interval* _Ptr, uint count)
+	internal unsafe static void DeallocateIntervals(std.ft* self, JF3Interval* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal unsafe static void dgz(std.fx* self, XML_Attrib* _Ptr, uint count)
+	internal unsafe static void DeallocateAttribs(std.fx* self, XML_Attrib* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal unsafe static void dhg(std.gc* self, byte* _Ptr, uint count)
+	internal unsafe static void DeallocateBytes(std.gc* self, byte* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal unsafe static std.ff* dhi(std.fl* self, std.ff* _Result)
+	internal unsafe static std.ff* RegionVectorBegin(std.fl* self, std.ff* _Result)
 	{
 		JF3Region* ptr = (JF3Region*)(*(int*)((byte*)self + 12));
 		*(int*)_Result = 0;
@@ -1010,7 +1010,7 @@ internal partial class Module1
 		return _Result;
 	}
 
-	internal unsafe static std.ff* dhj(std.fl* self, std.ff* _Result)
+	internal unsafe static std.ff* RegionVectorEnd(std.fl* self, std.ff* _Result)
 	{
 		JF3Region* ptr = (JF3Region*)(*(int*)((byte*)self + 16));
 		*(int*)_Result = 0;
@@ -1024,7 +1024,7 @@ internal partial class Module1
 	}
 
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-	internal unsafe static bool dhk(std.fl* self, uint _Capacity)
+	internal unsafe static bool AllocateRegionVector(std.fl* self, uint _Capacity)
 	{
 		*(int*)((byte*)self + 12) = 0;
 		*(int*)((byte*)self + 16) = 0;
@@ -1036,21 +1036,22 @@ internal partial class Module1
 			return false;
 		}
 		// JF3Region elements are 16 bytes, and 268435455 * 16 = 4294967280 still fits in 32 bits.
-		// Anything larger would overflow the end-of-storage pointer, so it goes to dho.
+		// Anything larger would overflow the end-of-storage pointer, so it goes to
+		// ThrowRegionVectorTooLong.
 		if (_Capacity > 268435455u)
 		{
-			Module1.dho();
+			Module1.ThrowRegionVectorTooLong();
 		}
-		JF3Region* ptr = Module1.dhp((std.gb*)((byte*)self + 8), _Capacity);
+		JF3Region* ptr = Module1.AllocateRegions((std.gb*)((byte*)self + 8), _Capacity);
 		*(int*)((byte*)self + 12) = (int)ptr;
 		*(int*)((byte*)self + 16) = (int)ptr;
 		*(int*)((byte*)self + 20) = (int)((byte*)ptr + (int)_Capacity * 16);
 		return true;
 	}
 
-	internal unsafe static JF3Interval* dht(JF3Interval* _First, JF3Interval* _Last, JF3Interval* _Dest)
+	internal unsafe static JF3Interval* CopyIntervals(JF3Interval* _First, JF3Interval* _Last, JF3Interval* _Dest)
 	{
-		// Copies forward one 88-byte JF3Interval at a time through dir. The result is the end of
+		// Copies forward each 88-byte JF3Interval with CopyInterval. The result is the end of
 		// the destination, for example 3 intervals (264 bytes) from dest 2000 gives 2264. Forward
 		// order suits overlaps where dest is below the source.
 		JF3Interval* result = (JF3Interval*)(((nint)_Last - (nint)_First) / 88 * 88 + (nint)_Dest);
@@ -1068,7 +1069,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static JF3Interval* dhv(JF3Interval* _First, JF3Interval* _Last, JF3Interval* _Dest)
+	internal unsafe static JF3Interval* CopyIntervalsBackward(JF3Interval* _First, JF3Interval* _Last, JF3Interval* _Dest)
 	{
 		// Copies backward, with _Dest marking the end of the destination. Copying from the last
 		// element first keeps overlapping ranges correct when dest is above the source. The result
@@ -1088,7 +1089,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void dhx(XML_Attrib* _First, XML_Attrib* _Last, XML_Attrib* _Val)
+	internal unsafe static void FillAttribs(XML_Attrib* _First, XML_Attrib* _Last, XML_Attrib* _Val)
 	{
 		XML_Attrib* ptr = _First;
 		if (_First != _Last)
@@ -1105,7 +1106,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static byte* dhz(std.fj* self, byte* _First, byte* _Last, byte* _Ptr)
+	internal unsafe static byte* MoveByteRange(std.fj* self, byte* _First, byte* _Last, byte* _Ptr)
 	{
 		// memmove_s permits overlap. Returns _Ptr + size, and an empty range copies nothing.
 		uint size = (uint)(int)(_Last - _First);
@@ -1117,7 +1118,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static byte* dia(byte* _First, byte* _Last, byte* _Dest)
+	internal unsafe static byte* CopyBytesBackward(byte* _First, byte* _Last, byte* _Dest)
 	{
 		// _Dest is the end of the target, so 10 bytes copied to 500 land at 490..499 and 490 is
 		// returned.
@@ -1130,23 +1131,23 @@ internal partial class Module1
 		return ptr;
 	}
 
-	internal unsafe static void dig(std.gf* self)
+	internal unsafe static void ReleaseContainerProxy(std.gf* self)
 	{
 		Module1.delete((void*)(*(int*)self));
 	}
 
-	internal unsafe static void dih(std.gg* self)
+	internal unsafe static void ReleaseContainerProxy(std.gg* self)
 	{
 		Module1.delete((void*)(*(int*)self));
 	}
 
-	internal unsafe static void dii(std.gd* self)
+	internal unsafe static void ClearDeviceVector(std.gd* self)
 	{
 		uint first = (uint)(*(int*)((byte*)self + 12));
 		if (first != 0u)
 		{
 			std._Nonscalar_ptr_iterator_tag itag = default(std._Nonscalar_ptr_iterator_tag);
-			Module1.diz((DratavioDevices.Device*)first, (DratavioDevices.Device*)(*(int*)((byte*)self + 16)), (std.gh*)((byte*)self + 8), itag);
+			Module1.DestroyDeviceRange((DratavioDevices.Device*)first, (DratavioDevices.Device*)(*(int*)((byte*)self + 16)), (std.gh*)((byte*)self + 8), itag);
 			Module1.delete((void*)(*(int*)((byte*)self + 12)));
 		}
 		*(int*)((byte*)self + 12) = 0;
@@ -1154,7 +1155,7 @@ internal partial class Module1
 		*(int*)((byte*)self + 20) = 0;
 	}
 
-	internal unsafe static void dij(std.ge* self)
+	internal unsafe static void ClearEventVector(std.ge* self)
 	{
 		uint first = (uint)(*(int*)((byte*)self + 12));
 		if (first != 0u)
@@ -1179,18 +1180,18 @@ internal partial class Module1
 		*(int*)((byte*)self + 20) = 0;
 	}
 
-	internal unsafe static void dik(std.gd* self, DratavioDevices.Device* _First, DratavioDevices.Device* _Last)
+	internal unsafe static void DestroyDevices(std.gd* self, DratavioDevices.Device* _First, DratavioDevices.Device* _Last)
 	{
 		std._Nonscalar_ptr_iterator_tag itag = default(std._Nonscalar_ptr_iterator_tag);
-		Module1.diz(_First, _Last, (std.gh*)((byte*)self + 8), itag);
+		Module1.DestroyDeviceRange(_First, _Last, (std.gh*)((byte*)self + 8), itag);
 	}
 
-	internal unsafe static void dil(std.gh* self, DratavioDevices.Device* _Ptr, uint count)
+	internal unsafe static void DeallocateDevices(std.gh* self, DratavioDevices.Device* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal unsafe static void dim(std.ge* self, DratavioDevices.Event* _First, DratavioDevices.Event* _Last)
+	internal unsafe static void DestroyEvents(std.ge* self, DratavioDevices.Event* _First, DratavioDevices.Event* _Last)
 	{
 		DratavioDevices.Event* current = _First;
 		if (_First != _Last)
@@ -1204,7 +1205,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void din(std.gi* self, DratavioDevices.Event* _Ptr, uint count)
+	internal unsafe static void DeallocateEvents(std.gi* self, DratavioDevices.Event* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}

@@ -47,7 +47,7 @@ public unsafe class ContainerTests
 		}
 		byte* vector = Native.Vector(88, 2, 2);
 		byte* dest = *(byte**)(vector + 12);
-		Assert.True(dest + 176 == (byte*)Module1.dht((JF3Interval*)source, (JF3Interval*)(source + 176), (JF3Interval*)dest));
+		Assert.True(dest + 176 == (byte*)Module1.CopyIntervals((JF3Interval*)source, (JF3Interval*)(source + 176), (JF3Interval*)dest));
 		// A constructed interval starts from raw storage whose old bytes are not a region vector.
 		byte* raw = (byte*)Module1.@new(88);
 		for (int index = 0; index < 88; index++)
@@ -64,9 +64,9 @@ public unsafe class ContainerTests
 			Assert.True(*(byte**)(copy + 76) != *(byte**)(source + 164));
 		}
 		Assert.Equal(new[] { 0, 1, 2, 3 }, Native.Ints(dest + 64));
-		Module1.dgj((std.fi*)vector, (JF3Interval*)dest, (JF3Interval*)(dest + 176));
+		Module1.DestroyIntervals((std.fi*)vector, (JF3Interval*)dest, (JF3Interval*)(dest + 176));
 		Assert.True(*(byte**)(dest + 76) == null && *(byte**)(dest + 164) == null);
-		Module1.dgk((std.fi*)vector);
+		Module1.ClearIntervalVector((std.fi*)vector);
 		Assert.True(*(byte**)(vector + 12) == null);
 	}
 
@@ -86,7 +86,7 @@ public unsafe class ContainerTests
 		byte* data = Native.Zeroed(28);
 		Native.SetText(key, name);
 		Native.SetText(data, "unchanged");
-		bool found = Module1.dfi((XML_Tag*)tag, (std.r*)key, (std.r*)data);
+		bool found = Module1.GetAttrib((XML_Tag*)tag, (std.r*)key, (std.r*)data);
 		Assert.Equal(found, Native.Text(data) != "unchanged");
 		return Native.Text(data);
 	}
